@@ -1,0 +1,68 @@
+using System;
+using System.IO;
+using System.Text.RegularExpressions;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace MovieMaker.Common.Rule
+{
+    public class FileNameRule : ValidationRule
+    {
+        /// <summary>
+        /// Characters Windows forbids in file names; the pattern text itself is shown in the error
+        /// message.
+        /// </summary>
+        private string sign = @"[\\/:*?""<>|]";
+
+        public ValidationParams Params { get; set; }
+
+        public override ValidationResult Validate(object value, System.Globalization.CultureInfo cultureInfo)
+        {
+            // Unset or null values pass, leaving emptiness to other rules.
+            if (value == null || value == DependencyProperty.UnsetValue)
+            {
+                return ValidationResult.ValidResult;
+            }
+            try
+            {
+                // The length check runs only when Params carries a full export path; a non-string
+                // value throws and the check is skipped.
+                bool isErrorLengh = ((Params != null) && !string.IsNullOrEmpty(Params.Data) && !ValidationLenght((string)value, Params.Data));
+                if (isErrorLengh)
+                {
+                    return new ValidationResult(false, @"The specified path, file name, or both are too long. The fully qualified file name must be less than 260 characters, and the directory name must be less than 248 characters.");
+                }
+            }
+            catch (Exception) { }
+            try
+            {
+                if (Regex.IsMatch((string)value, sign))
+                {
+                    return new ValidationResult(false, "The file name cannot contain the following characters:" + sign);
+                }
+            }
+            catch (Exception) { }
+            return ValidationResult.ValidResult;
+        }
+
+        private bool ValidationLenght(string exportName,string exportFull)
+        {
+            string defPath = Path.Combine(System.Environment.GetFolderPath(Environment.SpecialFolder.Personal), "SolreVio MovieMaker", "output");
+            try
+            {
+                string ext = Path.GetExtension(exportFull);
+                if (!string.IsNullOrEmpty(exportFull))
+                {
+                    defPath = Path.GetDirectoryName(exportFull);
+                }
+                // Rebuilds directory, separator, name and extension; since GetExtension keeps its
+                // dot, a .mp4 path gives "name..mp4". The total must stay under 248 characters.
+                return (string.Format(@"{0}{1}{2}.{3}",defPath,Path.DirectorySeparatorChar,exportName,ext).Length < 248);
+            }
+            catch 
+            {
+                return false;
+            }
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace MovieMaker.Common
+{
+
+    public static class SystemState
+    {
+        public static bool IsExporting { get; set; }
+    }
+}

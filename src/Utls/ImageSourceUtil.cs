@@ -1,0 +1,307 @@
+using MovieMaker.Common.Base;
+using System;
+using System.Drawing;
+using System.IO;
+using System.Windows;
+using System.Windows.Interop;
+using System.Windows.Media;
+using System.Windows.Media.Imaging;
+
+namespace MovieMaker.Common.Utls
+{
+    public static class ImageSourceUtil
+    {
+        public const int THUM_IMAGE_WIDTH = 90;
+        public const int THUM_IMAGE_HEIGHT = 90;
+
+        static byte[] GetImageBytes(string filePath)
+        {
+            byte[] imgBuffer = null;
+            try
+            {
+                imgBuffer = File.ReadAllBytes(filePath);
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine(">> 获取图片数据失败." + ex.Message);
+                throw ex;
+            }
+            return imgBuffer;
+        }
+
+        public static ImageSource GetImageSource(string imgPath)
+        {
+            string filePath = imgPath;
+            byte[] buffer = null;
+            if (!string.IsNullOrEmpty(filePath) && System.IO.File.Exists(filePath))
+            {
+                buffer = GetImageBytes(filePath);
+            }
+
+            BitmapSource bmpSource = null;
+            try
+            {
+                bmpSource = GetBitmapImage(buffer);
+            }
+            catch (Exception)
+            {
+                bmpSource = GetBitmapSource(buffer);
+            }
+
+            buffer = null;
+            return bmpSource;
+        }
+
+        public static ImageSource GetImageSource(string imgPath, int width, int height)
+        {
+            string filePath = imgPath;
+            byte[] buffer = null;
+            if (!string.IsNullOrEmpty(filePath) && System.IO.File.Exists(filePath))
+            {
+                buffer = GetImageBytes(filePath);
+            }
+
+            BitmapSource bmpSource = null;
+            try
+            {
+                bmpSource = GetBitmapImage(buffer, width, height);
+            }
+            catch (Exception)
+            {
+                bmpSource = GetBitmapSource(buffer, width, height);
+            }
+
+            buffer = null;
+            return bmpSource;
+        }
+
+        /// <summary>
+        /// 获取图片的缩略图
+        /// </summary>
+        /// <param name="imgPath">图片文件</param>
+        /// <returns>缩略图文件</returns>
+        public static string GetThumbImage(string imgPath)
+        {
+            if (!File.Exists(imgPath))
+            {
+                return string.Empty;
+            }
+            var strFile = System.IO.Path.GetFileName(imgPath);
+            var tempFile = PathUtils.MediaCachePath;
+            if (!Directory.Exists(tempFile))
+            {
+                Directory.CreateDirectory(tempFile);
+            }
+            tempFile = System.IO.Path.Combine(tempFile, Guid.NewGuid().ToString() + strFile);
+            if (!File.Exists(tempFile))
+            {
+                using (Bitmap img = (Bitmap)Bitmap.FromFile(imgPath))
+                {
+                    double rat = (double)img.Width / (double)img.Height;
+                    int tHeight = 150;
+                    int tWidth = (int)((tHeight) * rat);
+                    img.GetThumbnailImage(tWidth, tHeight, null, IntPtr.Zero).Save(tempFile);
+                }
+            }
+            return tempFile;
+        }
+        /// <summary>
+        /// 素材界面获取缩略图
+        /// </summary>
+        /// <param name="imgPath"></param>
+        /// <param name="materialId"></param>
+        /// <returns></returns>
+        public static string GetThumbImageOfMaterialView(string imgPath, string materialId)
+        {
+            if (!File.Exists(imgPath))
+            {
+                return string.Empty;
+            }
+            var strFile = System.IO.Path.GetFileName(imgPath);
+            string extension = System.IO.Path.GetExtension(imgPath);
+            var tempFilePath = System.IO.Path.Combine(PathUtils.ThumbCachePath, "MaterialThumb");
+            if (!Directory.Exists(tempFilePath))
+            {
+                Directory.CreateDirectory(tempFilePath);
+            }
+            materialId = MD5Utl.GetMD5String(imgPath);
+            string newfileName = materialId + "_" + 150 + extension;
+            var tempFile = System.IO.Path.Combine(tempFilePath, newfileName);
+            if (!File.Exists(tempFile))
+            {
+                using (Bitmap img = (Bitmap)Bitmap.FromFile(imgPath))
+                {
+                    double rat = (double)img.Width / (double)img.Height;
+                    int height = 150;
+                    int width = (int)((height) * rat);
+                    img.GetThumbnailImage(width, height, null, IntPtr.Zero).Save(tempFile);
+                }
+            }
+            return tempFile;
+        }
+        /// <summary>
+        /// 移除原图对应的缩略图文件
+        /// </summary>
+        /// <param name="imgPath"></param>
+        public static void DeleteThumImagePathFile(string imgPath)
+        {
+            string extension = System.IO.Path.GetExtension(imgPath);
+            var tempFilePath = System.IO.Path.Combine(PathUtils.ThumbCachePath, "MaterialThumb");
+            string fileName = MD5Utl.GetMD5String(imgPath);
+            string newfileName = fileName + "_" + 150 + extension;
+            var tempFileName = System.IO.Path.Combine(tempFilePath, newfileName);
+            if (File.Exists(tempFileName))
+            {
+                try
+                {
+                    File.Delete(tempFileName);
+                }
+                catch
+                { 
+                
+                }
+            }
+        }
+        /// <summary>
+        /// 获取图片的缩略图
+        /// </summary>
+        /// <param name="imgPath">图片文件</param>
+        /// <returns>缩略图文件</returns>
+        public static string GetTimeLineThumbImage(string imgPath)
+        {
+            if (!File.Exists(imgPath))
+            {
+                return string.Empty;
+            }
+            var strFile = System.IO.Path.GetFileName(imgPath);
+            var tempFile = PathUtils.MediaCachePath;
+            if (!Directory.Exists(tempFile))
+            {
+                Directory.CreateDirectory(tempFile);
+            }
+            tempFile = System.IO.Path.Combine(tempFile, strFile);
+            if (!File.Exists(tempFile))
+            {
+                using (var img = (Bitmap)System.Drawing.Image.FromFile(imgPath))
+                {
+                    var convertedImage = img.GetThumbnailImage(THUM_IMAGE_WIDTH, THUM_IMAGE_HEIGHT, null, IntPtr.Zero);
+                    convertedImage.Save(tempFile);
+                }
+            }
+            return tempFile;
+        }
+
+        private static BitmapSource GetBitmapImage(byte[] imgBuffer, int? width = null, int? height = null)
+        {
+            BitmapImage mImg = new BitmapImage();
+            try
+            {
+                mImg.BeginInit();
+                if (imgBuffer != null && imgBuffer.Length > 0)
+                {
+                    using (var mem = new MemoryStream(imgBuffer))
+                    {
+                        mImg.CacheOption = BitmapCacheOption.OnLoad;
+                        mImg.StreamSource = mem;
+                        if (width != null)
+                        {
+                            mImg.DecodePixelWidth = width.Value;
+                        }
+                        if (height != null)
+                        {
+                            mImg.DecodePixelHeight = height.Value;
+                        }
+                        mImg.EndInit();
+                        mImg.Freeze();
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                mImg.EndInit();
+                throw ex;
+            }
+            return mImg;
+        }
+
+        static BitmapSource GetBitmapSource(byte[] buffer, int? width = null, int? height = null)
+        {
+            BitmapSource bmpSource = null;
+            if (buffer != null && buffer.Length > 0)
+            {
+                using (var mem = new MemoryStream(buffer))
+                {
+                    using (var bmp = new System.Drawing.Bitmap(mem))
+                    {
+                        var sizeOption = BitmapSizeOptions.FromEmptyOptions();
+                        if (width != null && height != null)
+                        {
+                            sizeOption = BitmapSizeOptions.FromWidthAndHeight(width.Value, height.Value);
+                        }
+                        bmpSource = Imaging.CreateBitmapSourceFromHBitmap(bmp.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty,
+                             sizeOption);
+                    }
+                }
+            }
+            return bmpSource;
+        }
+
+        public static void SaveImageFromFrameworkElment(FrameworkElement element, int imgWidth, int imgHeight, string filePath)
+        {
+            double dpiX;
+            double dpiY;
+            ScreenUtil.GetSystemDPI(out dpiX, out dpiY);
+            using (FileStream fs = new FileStream(filePath, FileMode.Create))
+            {
+                var xRatio = imgWidth / element.ActualWidth;
+                var yRatio = imgHeight / element.ActualHeight;
+                RenderTargetBitmap bit = new RenderTargetBitmap(imgWidth, imgHeight, dpiX * xRatio, dpiY * yRatio, PixelFormats.Pbgra32);
+                bit.Render(element);
+                PngBitmapEncoder encoder = new PngBitmapEncoder();
+                encoder.Frames.Add(BitmapFrame.Create(bit));
+                encoder.Save(fs);
+            }
+        }
+
+        /// <summary>
+        /// 获取GIF帧数
+        /// </summary>
+        /// <param name="gifPath"></param>
+        /// <returns></returns>
+        public static int GetFramesOfGif(string gifPath)
+        {
+            int frames = 0;
+            if (File.Exists(gifPath))
+            {
+                using (var steam = new FileStream(gifPath, FileMode.Open))
+                {
+                    var decoder = new GifBitmapDecoder(steam, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default);
+                    frames = decoder.Frames.Count;
+                }
+            }
+            return frames;
+        }
+
+        /// <summary>
+        /// gif转换jpg
+        /// </summary>
+        /// <param name="gifPath"></param>
+        /// <param name="jpgPath"></param>
+        public static void ConvertGifToJpg(string gifPath, string jpgPath)
+        {
+            if (File.Exists(gifPath))
+            {
+                using (var steam = new FileStream(gifPath, FileMode.Open))
+                {
+                    var decoder = new GifBitmapDecoder(steam, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default);
+                    var encoder = new JpegBitmapEncoder();
+                    encoder.Frames.Add(decoder.Frames[0]);
+                    using (var so = new FileStream(jpgPath, FileMode.Create))
+                    {
+                        encoder.Save(so);
+                    }
+                }
+            }
+        }
+    }
+}

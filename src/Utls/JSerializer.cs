@@ -35,7 +35,7 @@ namespace MovieMaker.Common.Utls
             }
             catch (Exception ex)
             {
-                m_logger.Log(LogFactory.LogType.ERROR, ex.Message, ex);
+                m_logger.Log(LogFactory.LogType.Error, ex.Message, ex);
                 return null;
             }
         }
@@ -44,7 +44,7 @@ namespace MovieMaker.Common.Utls
         {
             if (obj == null)
             {
-                m_logger.Log(LogFactory.LogType.WARN, "Serialize obj is null", null);
+                m_logger.Log(LogFactory.LogType.Warn, "Serialize obj is null", null);
                 return false;
             }
             try
@@ -62,7 +62,7 @@ namespace MovieMaker.Common.Utls
                 {
                     File.Delete(filePath);
                 }
-                m_logger.Log(LogFactory.LogType.ERROR, ex.Message, ex);
+                m_logger.Log(LogFactory.LogType.Error, ex.Message, ex);
                 return false;
             }
         }

@@ -39,7 +39,7 @@ namespace MovieMaker.Common.Utls
             }
             catch (Exception ex)
             {
-                m_logger.Log(LogType.ERROR, ex.Message, ex);
+                m_logger.Log(LogType.Error, ex.Message, ex);
                 return default(T);
             }
         }
@@ -101,7 +101,7 @@ namespace MovieMaker.Common.Utls
                 }
                 catch (Exception ex)
                 {
-                    m_logger.Log(LogType.ERROR, ex.Message, ex);
+                    m_logger.Log(LogType.Error, ex.Message, ex);
                     fs.Close();
                     return false;
                 }

@@ -1,0 +1,12 @@
+namespace MovieMaker.LogFactory
+{
+    /// <summary>
+    /// Level of a log entry.
+    /// </summary>
+    public enum LogType
+    {
+        Info,
+        Warn,
+        Error
+    }
+}

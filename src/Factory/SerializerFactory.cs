@@ -28,7 +28,17 @@ namespace MovieMaker.Common.Factory
         static List<Type> _typesCache = new List<Type>();
         static SerializerFactory()
         {
-            var types = Assembly.GetExecutingAssembly().GetTypes().Where
+            Type[] allTypes;
+            try
+            {
+                allTypes = Assembly.GetExecutingAssembly().GetTypes();
+            }
+            catch (ReflectionTypeLoadException ex)
+            {
+                // Types whose base lives in an assembly the runtime lacks (WPF under Mono) come back null.
+                allTypes = ex.Types.Where(t => t != null).ToArray();
+            }
+            var types = allTypes.Where
                (t => !t.IsAbstract && typeof(ISerializer).IsAssignableFrom(t) && t.GetCustomAttribute(typeof(SerializerTypeAttribute)) != null);
             if (types == null)
                 return;

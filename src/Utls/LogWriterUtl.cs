@@ -7,6 +7,7 @@ namespace MovieMaker.Common.Utls
         
         [Conditional("Test")]
         public static void ConsoleWriteLog(string logContent) {
+            System.Console.WriteLine(logContent);
         }
     }
 }

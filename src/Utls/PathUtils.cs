@@ -93,7 +93,8 @@ namespace MovieMaker.Common.Utls
             }
             if (!Directory.Exists(CachePath))
             {
-                Directory.CreateDirectory(CachePath).GetAccessControl().AddAccessRule(new FileSystemAccessRule("Everyone", FileSystemRights.FullControl, AccessControlType.Allow));
+                Directory.CreateDirectory(CachePath);
+                SetDirectorySecurity(CachePath);
             }
             TempFilesAppPath = Path.Combine(AppPath, "TempFiles");
             ConfigAppPath = Path.Combine(AppPath, "Configs");

@@ -165,8 +165,8 @@ namespace MovieMaker.Common.WebService
                                     cancellationToken.ThrowIfCancellationRequested();
                                 }
                                 writer.Write(bytes, 0, size);
-                                size = webStream.Read(bytes, 0, bytes.Length);
                                 lengthTemp += size;
+                                size = webStream.Read(bytes, 0, bytes.Length);
                                 int nowProgress = (int)((lengthTemp / totalLength) * 100);
                                 // 下载中
                                 reportProgressEvent?.Invoke(totalLength, nowProgress);

@@ -62,9 +62,8 @@ namespace MovieMaker.Common.Config
                             sectionList.Add(section);
                         }
 
-                        // Only the text between the first and second '=' becomes the value, so in
-                        // "a=b=c" the value is "b".
-                        string[] nameValue = tempStr.Split('=');
+                        // The text after the first '=' becomes the value, so in "a=b=c" the value is "b=c".
+                        string[] nameValue = tempStr.Split(new[] { '=' }, 2);
                         if (nameValue != null && nameValue.Length > 1)
                         {
                             INIKeyValue kv = new INIKeyValue();

@@ -55,9 +55,9 @@ namespace MovieMaker.Common.Rule
                 {
                     defPath = Path.GetDirectoryName(exportFull);
                 }
-                // Rebuilds directory, separator, name and extension; since GetExtension keeps its
-                // dot, a .mp4 path gives "name..mp4". The total must stay under 248 characters.
-                return (string.Format(@"{0}{1}{2}.{3}",defPath,Path.DirectorySeparatorChar,exportName,ext).Length < 248);
+                // Rebuilds directory, separator, name and extension (GetExtension keeps its dot).
+                // The total must stay under 248 characters.
+                return (string.Format(@"{0}{1}{2}{3}",defPath,Path.DirectorySeparatorChar,exportName,ext).Length < 248);
             }
             catch 
             {

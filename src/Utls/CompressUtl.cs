@@ -160,7 +160,7 @@ namespace MovieMaker.Common.Utls
                     }
                     var name = new DirectoryInfo(dir).Name;
                     WriterDirectoryToStream(mstream, name, rootDirName);
-                    WriterDirectory(mstream, dir, name);
+                    WriterDirectory(mstream, dir, string.IsNullOrEmpty(rootDirName) ? name : rootDirName + @"\" + name);
                 }
             }
 

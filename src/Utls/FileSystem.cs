@@ -8,16 +8,12 @@ namespace MovieMaker.Common.Utls
     public static class FileSystem
     {
         /// <summary>
-        /// Moves the file to the new path, replacing a file already there; a failure is logged and rethrown.
+        /// Moves the file to the new path; a failure, such as a file already there, is logged and rethrown.
         /// </summary>
         public static void ReNameFile(string srcPath, string destPath, ILog logger)
         {
             try
             {
-                if (File.Exists(destPath))
-                {
-                    File.Delete(destPath);
-                }
                 File.Move(srcPath, destPath);
             }
             catch (Exception ex)

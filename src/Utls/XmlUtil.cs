@@ -102,9 +102,7 @@ namespace MovieMaker.Common.Utls
             var xml = XElement.Load(xmlFile);
             try
             {
-                // The query is fixed to the first paths element anywhere in the document, whatever
-                // nodeName is passed.
-                return xml.XPathSelectElement("//paths");
+                return xml.XPathSelectElement("//" + nodeName);
             }
             catch
             {

@@ -50,6 +50,7 @@ namespace MovieMaker.Common.Tests
                 dir.File("project/a.txt", "top");
                 dir.File("project/CefLog.txt", "skip");
                 dir.File("project/sub/b.txt", "inner");
+                dir.File("project/a/b/c/deep.txt", "deep");
                 CompressUtl.CompressDirectory(source, "");
                 Assert.True(File.Exists(source + ".gz"));
 
@@ -57,6 +58,7 @@ namespace MovieMaker.Common.Tests
                 Assert.Equal("top", File.ReadAllText(dir.File("out/a.txt")));
                 Assert.Equal("inner", File.ReadAllText(dir.File("out/sub/b.txt")));
                 Assert.False(File.Exists(dir.File("out/CefLog.txt")));
+                Assert.Equal("deep", File.ReadAllText(Path.Combine(dir.File("out"), @"a\b\c", "deep.txt")));
             }
         }
     }

@@ -21,7 +21,7 @@ namespace MovieMaker.Common.Tests
 
                 ini.Load(dir.File("a.ini", "top = 1\n[main]\nkey=b=c\n; comment\n[other]\nname=x\n"));
                 Assert.Equal("1", ini.Reader("", "top"));
-                Assert.Equal("b", ini.Reader("main", "key"));
+                Assert.Equal("b=c", ini.Reader("main", "key"));
                 Assert.Equal("x", ini.Reader("other", "name"));
                 Assert.Null(ini.Reader("main", "name"));
                 Assert.Equal("", ini.Reader("nothing", "key"));

@@ -86,7 +86,7 @@ namespace MovieMaker.Common.Tests
         }
 
         [Fact]
-        public async Task DownloadsReplaceTargetAndReportFullProgress()
+        public async Task DownloadsReplaceTargetOnlyWhenAskedAndReportFullProgress()
         {
             using (var dir = new TempDir())
             {
@@ -98,11 +98,17 @@ namespace MovieMaker.Common.Tests
                 Assert.Equal(new[] { 100, 100 }, progress.Skip(progress.Count - 2));
 
                 progress.Clear();
-                string other = dir.File("other.bin", "old");
+                string other = dir.File("other.bin");
                 Assert.True(await m_service.DownloadAsync(m_url + "file", other, (total, p) => progress.Add(p), null));
                 Assert.Equal(m_body, File.ReadAllBytes(other));
                 Assert.Equal(100, progress.Last());
                 Assert.Equal(2, Directory.GetFiles(dir.Path).Length);
+
+                var errors = new List<Exception>();
+                string kept = dir.File("kept.bin", "old");
+                Assert.False(await m_service.RequestDownLoadAsync(m_url + "file", kept, null, errors.Add, null, false));
+                Assert.Single(errors);
+                Assert.Equal("old", File.ReadAllText(kept));
             }
         }
 

@@ -44,6 +44,10 @@ namespace MovieMaker.Common.Tests
                 Assert.Equal("logs", map["logs"]);
                 Assert.Equal(2, map.Count);
                 Assert.Empty(XmlUtil.GetNodeToDic(file, "//nothing"));
+
+                Assert.Equal("paths", XmlUtil.GetNodeByName(file, "paths").Name.LocalName);
+                Assert.Equal("Cache", XmlUtil.GetNodeByName(file, "property").Attribute("name").Value);
+                Assert.Null(XmlUtil.GetNodeByName(dir.File("missing.xml"), "paths"));
             }
         }
 

@@ -159,14 +159,13 @@ namespace MovieMaker.Common.Utls
                         continue;
                     }
                     var name = new DirectoryInfo(dir).Name;
-                    WriterDirectoryToStream(mstream, name, rootDirName);
-                    WriterDirectory(mstream, dir, string.IsNullOrEmpty(rootDirName) ? name : rootDirName + @"\" + name);
+                    WriterDirectory(mstream, dir, WriterDirectoryToStream(mstream, name, rootDirName));
                 }
             }
 
         }
 
-        private static void WriterDirectoryToStream(MemoryStream mstream, string dirName, string rootDirName)
+        private static string WriterDirectoryToStream(MemoryStream mstream, string dirName, string rootDirName)
         {
             var flagByte = BitConverter.GetBytes(2);
             mstream.Write(flagByte, 0, flagByte.Length);
@@ -178,6 +177,7 @@ namespace MovieMaker.Common.Utls
             var strBytesLength = BitConverter.GetBytes(strBytes.Length);
             mstream.Write(strBytesLength, 0, strBytesLength.Length);
             mstream.Write(strBytes, 0, strBytes.Length);
+            return dirName;
         }
 
         private static void WriterFile(MemoryStream mstream, string filePath)

@@ -60,7 +60,7 @@ namespace MovieMaker.Common.FileWatcher
                 // File names must start with two integers split by '_' or '.', such as "12_3.png";
                 // otherwise int.Parse throws on the timer thread.
                 var nums = Path.GetFileName(s).Split('_', '.');
-                m_fswHandler.Invoke(this, new ExtFileSystemEventArgs(WatcherChangeTypes.Changed, s, s, int.Parse(nums[0]), int.Parse(nums[1])));
+                m_fswHandler.Invoke(this, new ExtFileSystemEventArgs(WatcherChangeTypes.Changed, Path.GetDirectoryName(s), Path.GetFileName(s), int.Parse(nums[0]), int.Parse(nums[1])));
             }
         }
     }

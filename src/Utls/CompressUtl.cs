@@ -245,7 +245,7 @@ namespace MovieMaker.Common.Utls
                         memoryStream.Read(readBytes, 0, readBytes.Length);
                         var name = Encoding.UTF8.GetString(readBytes);
                         var tempPath = Path.Combine(dirPath, name);
-                        current = Path.Combine(dirPath, tempPath);
+                        current = tempPath;
                         if (!IsWithinDirectory(dirPath, current))
                         {
                             throw new InvalidDataException(name);

@@ -59,6 +59,17 @@ namespace MovieMaker.Common.Tests
                 Assert.Equal("inner", File.ReadAllText(dir.File("out/sub/b.txt")));
                 Assert.False(File.Exists(dir.File("out/CefLog.txt")));
                 Assert.Equal("deep", File.ReadAllText(Path.Combine(dir.File("out"), @"a\b\c", "deep.txt")));
+
+                string relative = "restored-" + Guid.NewGuid().ToString("N");
+                try
+                {
+                    CompressUtl.DeCompressDirectory(source + ".gz", relative);
+                    Assert.Equal("inner", File.ReadAllText(Path.Combine(relative, "sub", "b.txt")));
+                }
+                finally
+                {
+                    Directory.Delete(relative, true);
+                }
             }
         }
     }

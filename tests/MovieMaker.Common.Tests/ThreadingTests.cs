@@ -84,6 +84,8 @@ namespace MovieMaker.Common.Tests
                 Assert.Equal(12, report.StartNo);
                 Assert.Equal(3, report.OffSet);
                 Assert.Equal(15, report.Key);
+                Assert.Equal(Path.Combine(dir.Path, "12_3.png"), report.FullPath);
+                Assert.Equal("12_3.png", report.Name);
 
                 using (var watcher = new FileSystemWatcher(dir.Path))
                 {

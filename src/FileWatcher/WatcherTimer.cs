@@ -59,8 +59,9 @@ namespace MovieMaker.Common.FileWatcher
             {
                 // File names must start with two integers split by '_' or '.', such as "12_3.png";
                 // otherwise int.Parse throws on the timer thread.
-                var nums = Path.GetFileName(s).Split('_', '.');
-                m_fswHandler.Invoke(this, new ExtFileSystemEventArgs(WatcherChangeTypes.Changed, Path.GetDirectoryName(s), Path.GetFileName(s), int.Parse(nums[0]), int.Parse(nums[1])));
+                var name = Path.GetFileName(s);
+                var nums = name.Split('_', '.');
+                m_fswHandler.Invoke(this, new ExtFileSystemEventArgs(WatcherChangeTypes.Changed, Path.GetDirectoryName(s), name, int.Parse(nums[0]), int.Parse(nums[1])));
             }
         }
     }

@@ -244,8 +244,7 @@ namespace MovieMaker.Common.Utls
                         byte[] readBytes = new byte[BitConverter.ToInt32(strLenBytes, 0)];
                         memoryStream.Read(readBytes, 0, readBytes.Length);
                         var name = Encoding.UTF8.GetString(readBytes);
-                        var tempPath = Path.Combine(dirPath, name);
-                        current = tempPath;
+                        current = Path.Combine(dirPath, name);
                         if (!IsWithinDirectory(dirPath, current))
                         {
                             throw new InvalidDataException(name);

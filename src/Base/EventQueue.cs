@@ -38,7 +38,11 @@ namespace MovieMaker.Common.Base
         /// </summary>
         public void Clear()
         {
+            Mutex mtx = new Mutex(false, m_MutexName);
+            mtx.WaitOne();
             m_args.Clear();
+            mtx.ReleaseMutex();
+            mtx.Dispose();
         }
 
 
@@ -52,6 +56,7 @@ namespace MovieMaker.Common.Base
             if (!m_args.Contains(e))
                 m_args.Add(e);
             mtx.ReleaseMutex();
+            mtx.Dispose();
             m_timer.Change(m_timeoutMillis, Timeout.Infinite);
         }
 
@@ -63,12 +68,12 @@ namespace MovieMaker.Common.Base
             WatchedFiles.AddRange(m_args);
             m_args.Clear();
             mtx.ReleaseMutex();
+            mtx.Dispose();
             if (WatchedFiles.Count == 0)
                 return;
             // Only one argument from the batch reaches the handler; HashSet order is not
             // guaranteed to follow arrival order.
             Handler?.Invoke(this, WatchedFiles.LastOrDefault());
-            m_args.Clear();
             WatchedFiles.Clear();
         }
     }

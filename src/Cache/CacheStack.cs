@@ -37,25 +37,40 @@ namespace MovieMaker.Common.Cache
         private void Timer_Elapsed(object sender, ElapsedEventArgs e)
         {
             T data = default(T);
-            if (isComplete && cache.TryPeek(out data))
+            lock (cache)
             {
-                // Clears after peeking, so an item pushed right now may be lost.
+                // Peeks and clears under Push's lock, so no newer item is cleared unseen, and tests
+                // and sets the flag in the same step, so two ticks can't both pass.
+                if (!isComplete || !cache.TryPeek(out data))
+                {
+                    return;
+                }
                 cache.Clear();
+                isComplete = false;
+            }
+            try
+            {
                 if (action != null)
                 {
-                    isComplete = false;
                     action(data);
-                    isComplete = true;
                 }
+            }
+            finally
+            {
+                // An action that throws must not stop the items after it.
+                isComplete = true;
             }
 
         }
 
         public void Push(T item)
         {
-            // Clearing first keeps at most one pending item.
-            cache.Clear();
-            cache.Push(item);
+            lock (cache)
+            {
+                // Clearing first keeps at most one pending item.
+                cache.Clear();
+                cache.Push(item);
+            }
         }
     }
 }

@@ -39,6 +39,7 @@ namespace MovieMaker.Common.FileWatcher
             if (!m_files.Contains(e.FullPath))
                 m_files.Add(e.FullPath);
             mtx.ReleaseMutex();
+            mtx.Dispose();
 
             // Each new event pushes the deadline back, so the handler runs only after a quiet
             // period.
@@ -55,6 +56,7 @@ namespace MovieMaker.Common.FileWatcher
             WatchedFiles.AddRange(m_files);
             m_files.Clear();
             mtx.ReleaseMutex();
+            mtx.Dispose();
             foreach (string s in WatchedFiles)
             {
                 // File names must start with two integers split by '_' or '.', such as "12_3.png";

@@ -194,6 +194,8 @@ namespace MovieMaker.Common.Utls
             }
             catch (Exception)
             {
+                // An unreadable file is left out of the pack, as a Cef file is.
+                return;
             }
 
             var flagByte = BitConverter.GetBytes(1);

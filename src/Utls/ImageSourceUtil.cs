@@ -100,7 +100,10 @@ namespace MovieMaker.Common.Utls
                     double rat = (double)img.Width / (double)img.Height;
                     int tHeight = 150;
                     int tWidth = (int)((tHeight) * rat);
-                    img.GetThumbnailImage(tWidth, tHeight, null, IntPtr.Zero).Save(tempFile);
+                    using (var thumb = img.GetThumbnailImage(tWidth, tHeight, null, IntPtr.Zero))
+                    {
+                        thumb.Save(tempFile);
+                    }
                 }
             }
             return tempFile;
@@ -134,7 +137,10 @@ namespace MovieMaker.Common.Utls
                     double rat = (double)img.Width / (double)img.Height;
                     int height = 150;
                     int width = (int)((height) * rat);
-                    img.GetThumbnailImage(width, height, null, IntPtr.Zero).Save(tempFile);
+                    using (var thumb = img.GetThumbnailImage(width, height, null, IntPtr.Zero))
+                    {
+                        thumb.Save(tempFile);
+                    }
                 }
             }
             return tempFile;
@@ -179,13 +185,15 @@ namespace MovieMaker.Common.Utls
             {
                 Directory.CreateDirectory(tempFile);
             }
-            tempFile = System.IO.Path.Combine(tempFile, strFile);
+            tempFile = System.IO.Path.Combine(tempFile, MD5Utl.GetMD5String(imgPath) + strFile);
             if (!File.Exists(tempFile))
             {
                 using (var img = (Bitmap)System.Drawing.Image.FromFile(imgPath))
                 {
-                    var convertedImage = img.GetThumbnailImage(THUM_IMAGE_WIDTH, THUM_IMAGE_HEIGHT, null, IntPtr.Zero);
-                    convertedImage.Save(tempFile);
+                    using (var convertedImage = img.GetThumbnailImage(THUM_IMAGE_WIDTH, THUM_IMAGE_HEIGHT, null, IntPtr.Zero))
+                    {
+                        convertedImage.Save(tempFile);
+                    }
                 }
             }
             return tempFile;
@@ -238,8 +246,16 @@ namespace MovieMaker.Common.Utls
                         {
                             sizeOption = BitmapSizeOptions.FromWidthAndHeight(width.Value, height.Value);
                         }
-                        bmpSource = Imaging.CreateBitmapSourceFromHBitmap(bmp.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty,
-                             sizeOption);
+                        var hBitmap = bmp.GetHbitmap();
+                        try
+                        {
+                            bmpSource = Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, Int32Rect.Empty,
+                                 sizeOption);
+                        }
+                        finally
+                        {
+                            UnsafeMethodNative.DeleteObject(hBitmap);
+                        }
                     }
                 }
             }
@@ -273,7 +289,7 @@ namespace MovieMaker.Common.Utls
             int frames = 0;
             if (File.Exists(gifPath))
             {
-                using (var steam = new FileStream(gifPath, FileMode.Open))
+                using (var steam = new FileStream(gifPath, FileMode.Open, FileAccess.Read))
                 {
                     var decoder = new GifBitmapDecoder(steam, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default);
                     frames = decoder.Frames.Count;
@@ -291,7 +307,7 @@ namespace MovieMaker.Common.Utls
         {
             if (File.Exists(gifPath))
             {
-                using (var steam = new FileStream(gifPath, FileMode.Open))
+                using (var steam = new FileStream(gifPath, FileMode.Open, FileAccess.Read))
                 {
                     var decoder = new GifBitmapDecoder(steam, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default);
                     var encoder = new JpegBitmapEncoder();

@@ -215,19 +215,19 @@ namespace MovieMaker.Common.Utls
             }
 
             var files = Directory.GetFiles(AppPath);
-            try
+            foreach (var file in files)
             {
-                foreach (var file in files)
+                try
                 {
                     if (filter(file))
                     {
                         File.Delete(file);
                     }
                 }
-            }
-            catch (Exception)
-            { 
-                
+                catch (Exception)
+                { 
+                    
+                }
             }
         }
 

@@ -84,7 +84,7 @@ namespace MovieMaker.Common.Utls
             hFind = FindFirstFile(@"\\.\pipe\" + pipeName, out FindFileData);
             try
             {
-                isExist = hFind != System.IntPtr.Zero && !string.IsNullOrEmpty(FindFileData.cFileName);
+                isExist = hFind != System.IntPtr.Zero && hFind != new IntPtr(-1) && !string.IsNullOrEmpty(FindFileData.cFileName);
             }
             catch (Exception)
             {

@@ -25,5 +25,11 @@ namespace MovieMaker.Common.Utls
         [DllImport("user32.dll")]
         public static extern void SwitchToThisWindow(System.IntPtr hWnd, bool fAltTab);
 
+        /// <summary>
+        /// Frees a GDI object, such as the bitmap handle that Bitmap.GetHbitmap hands out.
+        /// </summary>
+        [DllImport("gdi32.dll")]
+        public static extern bool DeleteObject(System.IntPtr hObject);
+
     }
 }

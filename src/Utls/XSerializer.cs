@@ -151,8 +151,9 @@ namespace MovieMaker.Common.Utls
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                m_logger.Log(LogType.Error, ex.Message, ex);
                 return default(T);
             }
         }

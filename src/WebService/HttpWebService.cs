@@ -51,7 +51,7 @@ namespace MovieMaker.Common.WebService
         {
             if (string.IsNullOrWhiteSpace(address))
             {
-                return null;
+                return Task.FromResult<string>(null);
             }
 
             return Task.Factory.StartNew(() =>
@@ -78,7 +78,7 @@ namespace MovieMaker.Common.WebService
         {
             if (string.IsNullOrWhiteSpace(address))
             {
-                return null;
+                return Task.FromResult<T>(null);
             }
 
             return Task.Factory.StartNew(() =>
@@ -167,7 +167,7 @@ namespace MovieMaker.Common.WebService
                                 writer.Write(bytes, 0, size);
                                 lengthTemp += size;
                                 size = webStream.Read(bytes, 0, bytes.Length);
-                                int nowProgress = (int)((lengthTemp / totalLength) * 100);
+                                int nowProgress = (int)((lengthTemp / httpWebResponse.ContentLength) * 100);
                                 // 下载中
                                 reportProgressEvent?.Invoke(totalLength, nowProgress);
 
@@ -189,21 +189,18 @@ namespace MovieMaker.Common.WebService
                 }
                 catch (Exception ex)
                 {
-                    if (ex is OperationCanceledException)
+                    try
                     {
-                        try
+                        if (File.Exists(tempPath))
                         {
-                            if (File.Exists(tempPath))
-                            {
-                                File.Delete(tempPath);
-                            }
-                        }
-                        catch
-                        {
-
+                            File.Delete(tempPath);
                         }
                     }
-                    else
+                    catch
+                    {
+
+                    }
+                    if (!(ex is OperationCanceledException))
                     {
                         downLoadErrorEvent?.Invoke(ex);
                     }
@@ -301,7 +298,8 @@ namespace MovieMaker.Common.WebService
 
         private bool ValidateDownloadComplete(long totalBytesLength, long downloadFileBytesLength)
         {
-            return (totalBytesLength == downloadFileBytesLength);
+            // A response without a content length (-1) is complete when its stream ends.
+            return (totalBytesLength < 0 || totalBytesLength == downloadFileBytesLength);
         }
 
 

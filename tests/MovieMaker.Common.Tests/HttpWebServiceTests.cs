@@ -56,7 +56,10 @@ namespace MovieMaker.Common.Tests
                         break;
                     case "/missing": response.StatusCode = 404; body = new byte[0]; break;
                 }
-                response.ContentLength64 = body.Length;
+                if (context.Request.Url.AbsolutePath == "/chunked")
+                    response.SendChunked = true;
+                else
+                    response.ContentLength64 = body.Length;
                 try { response.OutputStream.Write(body, 0, body.Length); }
                 catch (Exception) { }
                 response.Close();
@@ -73,8 +76,8 @@ namespace MovieMaker.Common.Tests
         {
             Assert.Equal("hello", await m_service.RequestAsync(m_url + "text", 10000));
             Assert.Equal("clip", (await m_service.RequestAsync<Sample>(m_url + "xml", 10000)).Name);
-            Assert.Null(m_service.RequestAsync("", 10000));
-            Assert.Null(m_service.RequestAsync<Sample>(" ", 10000));
+            Assert.Null(await m_service.RequestAsync("", 10000));
+            Assert.Null(await m_service.RequestAsync<Sample>(" ", 10000));
         }
 
         [Fact]
@@ -109,6 +112,11 @@ namespace MovieMaker.Common.Tests
                 Assert.False(await m_service.RequestDownLoadAsync(m_url + "file", kept, null, errors.Add, null, false));
                 Assert.Single(errors);
                 Assert.Equal("old", File.ReadAllText(kept));
+
+                // Without a content length the download is complete when the body ends.
+                string chunked = dir.File("chunked.bin");
+                Assert.True(await m_service.DownloadAsync(m_url + "chunked", chunked, null, null));
+                Assert.Equal(m_body, File.ReadAllBytes(chunked));
             }
         }
 

@@ -130,7 +130,13 @@ namespace MovieMaker.Common.Tests
 
                 string timeLine = ImageSourceUtil.GetTimeLineThumbImage(source);
                 Assert.Equal(new Size(90, 90), SizeOf(timeLine));
+                // An image of the same name in another folder gets a thumbnail of its own.
+                string twin = dir.File(Path.Combine("twin", Path.GetFileName(source)), "");
+                File.Copy(source, twin, true);
+                string twinLine = ImageSourceUtil.GetTimeLineThumbImage(twin);
+                File.Delete(twinLine);
                 File.Delete(timeLine);
+                Assert.NotEqual(timeLine, twinLine);
 
                 string missing = dir.File("missing.png");
                 Assert.Equal("", ImageSourceUtil.GetThumbImage(missing));

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -43,7 +44,13 @@ namespace MovieMaker.Common.Tests
         public void EventQueueMergesBurstAndClearDropsPending()
         {
             var calls = new ConcurrentQueue<object>();
-            var queue = new EventQueue((s, e) => calls.Enqueue(e), 300);
+            EventQueue queue = null;
+            queue = new EventQueue((s, e) =>
+            {
+                calls.Enqueue(e);
+                if ("again".Equals(e))
+                    queue.OnHandler(this, "queued while handling");
+            }, 300);
             for (int i = 0; i < 5; i++)
                 queue.OnHandler(this, "same");
             Assert.True(Wait.Until(() => calls.Count > 0));
@@ -54,19 +61,29 @@ namespace MovieMaker.Common.Tests
             queue.Clear();
             Thread.Sleep(1000);
             Assert.Single(calls);
+
+            queue.OnHandler(this, "again");
+            Assert.True(Wait.Until(() => calls.Contains("queued while handling")));
         }
 
         [Fact]
         public void CacheStackHandsOnOnlyNewest()
         {
             var got = new ConcurrentQueue<int>();
-            var stack = new CacheStack<int>(got.Enqueue, 200);
+            var stack = new CacheStack<int>(i =>
+            {
+                got.Enqueue(i);
+                if (i == 0)
+                    throw new InvalidOperationException("the action fails once");
+            }, 200);
+            stack.Push(0);
+            Assert.True(Wait.Until(() => got.Count > 0));
             stack.Push(1);
             stack.Push(2);
             stack.Push(3);
-            Assert.True(Wait.Until(() => got.Count > 0));
+            Assert.True(Wait.Until(() => got.Count > 1));
             Thread.Sleep(600);
-            Assert.Equal(new[] { 3 }, got.ToArray());
+            Assert.Equal(new[] { 0, 3 }, got.ToArray());
         }
 
         [Fact]

@@ -63,7 +63,7 @@ namespace MovieMaker.Common.Utls
                     Directory.CreateDirectory(targetPath);
                 }
 
-                var memoryByte = new byte[4];
+                var lengthBytes = new byte[4];
 
                 if (File.Exists(zipPath))
                 {
@@ -77,19 +77,19 @@ namespace MovieMaker.Common.Utls
                         mstream.Position = 0;
                         while (mstream.Position != mstream.Length)
                         {
-                            mstream.Read(memoryByte, 0, memoryByte.Length);
-                            var nameLength = new byte[BitConverter.ToInt32(memoryByte, 0)];
-                            mstream.Read(nameLength, 0, nameLength.Length);
-                            var fileName = Encoding.UTF8.GetString(nameLength);
-                            var tartgetFile = Path.Combine(targetPath, fileName);
-                            if (!IsWithinDirectory(targetPath, tartgetFile))
+                            mstream.Read(lengthBytes, 0, lengthBytes.Length);
+                            var nameBytes = new byte[BitConverter.ToInt32(lengthBytes, 0)];
+                            mstream.Read(nameBytes, 0, nameBytes.Length);
+                            var fileName = Encoding.UTF8.GetString(nameBytes);
+                            var targetFile = Path.Combine(targetPath, fileName);
+                            if (!IsWithinDirectory(targetPath, targetFile))
                             {
                                 throw new InvalidDataException(fileName);
                             }
-                            mstream.Read(memoryByte, 0, 4);
-                            var fileBytes = new byte[BitConverter.ToInt32(memoryByte, 0)];
+                            mstream.Read(lengthBytes, 0, 4);
+                            var fileBytes = new byte[BitConverter.ToInt32(lengthBytes, 0)];
                             mstream.Read(fileBytes, 0, fileBytes.Length);
-                            using (FileStream writeStream = File.Create(tartgetFile))
+                            using (FileStream writeStream = File.Create(targetFile))
                             {
                                 writeStream.Write(fileBytes, 0, fileBytes.Length);
                             }
@@ -258,19 +258,19 @@ namespace MovieMaker.Common.Utls
                     }
                     else if (flag == 1)
                     {
-                        byte[] fileNameBytes = new byte[4];
+                        byte[] lengthBytes = new byte[4];
+                        memoryStream.Read(lengthBytes, 0, lengthBytes.Length);
+                        byte[] fileNameBytes = new byte[BitConverter.ToInt32(lengthBytes, 0)];
                         memoryStream.Read(fileNameBytes, 0, fileNameBytes.Length);
-                        byte[] fileNameArss = new byte[BitConverter.ToInt32(fileNameBytes, 0)];
-                        memoryStream.Read(fileNameArss, 0, fileNameArss.Length);
-                        var name = Encoding.UTF8.GetString(fileNameArss);
+                        var name = Encoding.UTF8.GetString(fileNameBytes);
                         var fileTemp = Path.Combine(current, name);
                         if (!IsWithinDirectory(dirPath, fileTemp))
                         {
                             throw new InvalidDataException(name);
                         }
 
-                        memoryStream.Read(fileNameBytes, 0, 4);
-                        byte[] fileBytes = new byte[BitConverter.ToInt32(fileNameBytes, 0)];
+                        memoryStream.Read(lengthBytes, 0, 4);
+                        byte[] fileBytes = new byte[BitConverter.ToInt32(lengthBytes, 0)];
                         memoryStream.Read(fileBytes, 0, fileBytes.Length);
                         using (FileStream fileStream = File.Create(fileTemp))
                         {

@@ -19,22 +19,22 @@ namespace MovieMaker.Common.Utls
         public static void SetXmlAttributes(object fieldsHolder,
             Dictionary<string, string> attributes)
         {
-            PropertyInfo[] items = fieldsHolder.GetType()
+            PropertyInfo[] properties = fieldsHolder.GetType()
                 .GetProperties(BindingFlags.Instance | BindingFlags.Public);
 
             string tempStrValue = string.Empty;
-            foreach (var propertyInfo in items)
+            foreach (var propertyInfo in properties)
             {
                 object[] customAttributes =
                     propertyInfo.GetCustomAttributes(typeof(XmlFieldAttribute), false);
                 //one property have only one XmlFieldAttribute
                 if (customAttributes.Length == 1)
                 {
-                    XmlFieldAttribute tmpCastAttribute =
+                    XmlFieldAttribute fieldAttribute =
                         (XmlFieldAttribute)customAttributes[0];
                     // The alias lookup is exact unless the caller's dictionary was built with a
                     // case-insensitive comparer, as the XmlUtil readers do.
-                    if (attributes.TryGetValue(tmpCastAttribute.Alias, out tempStrValue))
+                    if (attributes.TryGetValue(fieldAttribute.Alias, out tempStrValue))
                     {
                         if (propertyInfo.PropertyType == typeof(string))
                         {
@@ -44,23 +44,23 @@ namespace MovieMaker.Common.Utls
                         else if (propertyInfo.PropertyType == typeof(DateTime))
                         {
                             //日期类型
-                            DateTime dmsDateTime = DateTime.MaxValue;
-                            long dmsTicks = long.MaxValue;
+                            DateTime dateTime = DateTime.MaxValue;
+                            long fileTime = long.MaxValue;
                             // A text date is tried first; a plain number is then read as a Windows
                             // file time, for example 0 gives 1601-01-01 UTC converted to local
                             // time.
-                            if (DateTime.TryParse(tempStrValue, out dmsDateTime))
+                            if (DateTime.TryParse(tempStrValue, out dateTime))
                             {
-                                propertyInfo.SetValue(fieldsHolder, dmsDateTime, null);
+                                propertyInfo.SetValue(fieldsHolder, dateTime, null);
                             }
-                            else if (long.TryParse(tempStrValue, out dmsTicks))
+                            else if (long.TryParse(tempStrValue, out fileTime))
                             {
                                 // FromFileTime throws for negative or too large values, and such
                                 // input leaves the property unchanged.
                                 try
                                 {
-                                    dmsDateTime = DateTime.FromFileTime(dmsTicks);
-                                    propertyInfo.SetValue(fieldsHolder, dmsDateTime, null);
+                                    dateTime = DateTime.FromFileTime(fileTime);
+                                    propertyInfo.SetValue(fieldsHolder, dateTime, null);
                                 }
                                 catch { }
                             }
@@ -68,30 +68,30 @@ namespace MovieMaker.Common.Utls
                         else if (propertyInfo.PropertyType.IsEnum)
                         {
                             //枚举类型
-                            var tempOb = Enum.Parse(propertyInfo.PropertyType,
+                            var parsed = Enum.Parse(propertyInfo.PropertyType,
                                 tempStrValue);
                             // Enum.Parse throws on an unknown name instead of returning null, so a
                             // bad value stops the whole fill, leaving earlier properties already
                             // set.
-                            if (tempOb != null)
+                            if (parsed != null)
                             {
-                                propertyInfo.SetValue(fieldsHolder, tempOb, null);
+                                propertyInfo.SetValue(fieldsHolder, parsed, null);
                             }
                         }
                         else
                         {
                             //常规值
-                            var m = propertyInfo.PropertyType.GetMethod("Parse",
+                            var parseMethod = propertyInfo.PropertyType.GetMethod("Parse",
                                 new Type[] { typeof(string) });
                             // Types without a public static Parse(string), such as nullable types,
                             // are skipped silently; a Parse that throws surfaces as
                             // TargetInvocationException.
-                            if (m != null)
+                            if (parseMethod != null)
                             {
-                                var tempOb = m.Invoke(null, new object[] { tempStrValue });
-                                if (tempOb != null)
+                                var parsed = parseMethod.Invoke(null, new object[] { tempStrValue });
+                                if (parsed != null)
                                 {
-                                    propertyInfo.SetValue(fieldsHolder, tempOb, null);
+                                    propertyInfo.SetValue(fieldsHolder, parsed, null);
                                 }
                             }
                         }

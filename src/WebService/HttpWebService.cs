@@ -31,7 +31,7 @@ namespace MovieMaker.Common.WebService
         /// </summary>
         /// <param name="address">地址</param>
         /// <param name="timeout">超时时间</param>
-        WebResponse InitialitionResponse(string address, int timeout)
+        WebResponse InitializeResponse(string address, int timeout)
         {
             var request = WebRequest.CreateHttp(address);
             request.ContinueTimeout = REQUEST_CONTINUETIMEOUT;
@@ -58,7 +58,7 @@ namespace MovieMaker.Common.WebService
             {
                 try
                 {
-                    using (var response = InitialitionResponse(address, timeout))
+                    using (var response = InitializeResponse(address, timeout))
                     using (var stream = response.GetResponseStream())
                     using (var read = new StreamReader(stream, Encoding.GetEncoding("utf-8")))
                     {
@@ -85,7 +85,7 @@ namespace MovieMaker.Common.WebService
             {
                 try
                 {
-                    using (var response = InitialitionResponse(address, timeout))
+                    using (var response = InitializeResponse(address, timeout))
                     using (var stream = response.GetResponseStream())
                     {
                         if (stream == null)
@@ -130,8 +130,6 @@ namespace MovieMaker.Common.WebService
                 throw new ArgumentException(nameof(localPath));
             }
 
-            var name = Path.GetFileName(localPath);
-
             if (cancellationTokenSource == null)
             {
                 cancellationTokenSource = new CancellationTokenSource();
@@ -154,7 +152,7 @@ namespace MovieMaker.Common.WebService
                         {
                             int totalLength = (int)httpWebResponse.ContentLength;
                             m_logger.Log(LogType.Info, string.Format("leng:{0}", totalLength), null);
-                            double lengthTemp = 0;
+                            double downloadedLength = 0;
                             var bytes = new byte[6144];
                             int size = webStream.Read(bytes, 0, bytes.Length);
                             while (size > 0)
@@ -165,9 +163,9 @@ namespace MovieMaker.Common.WebService
                                     cancellationToken.ThrowIfCancellationRequested();
                                 }
                                 writer.Write(bytes, 0, size);
-                                lengthTemp += size;
+                                downloadedLength += size;
                                 size = webStream.Read(bytes, 0, bytes.Length);
-                                int nowProgress = (int)((lengthTemp / httpWebResponse.ContentLength) * 100);
+                                int nowProgress = (int)((downloadedLength / httpWebResponse.ContentLength) * 100);
                                 // 下载中
                                 reportProgressEvent?.Invoke(totalLength, nowProgress);
 
@@ -288,8 +286,8 @@ namespace MovieMaker.Common.WebService
                 readLength = responseStream.Read(buffer, 0, byteLength);
                 fileStream.Write(buffer, 0, readLength);
                 totalRead += readLength;
-                int cPerent = (int)(((double)totalRead / (double)totalByteLength) * 100);
-                progressAction?.Invoke((int)totalByteLength, cPerent);
+                int percent = (int)(((double)totalRead / (double)totalByteLength) * 100);
+                progressAction?.Invoke((int)totalByteLength, percent);
             }
             while (readLength > 0);
             return totalRead;

@@ -54,14 +54,14 @@ namespace MovieMaker.Common.Factory
             ISerializer serializer = null;
             if (!_cache.TryGetValue(sType, out serializer))
             {
-                serializer = GetObj(sType, in_logger);
+                serializer = CreateSerializer(sType, in_logger);
                 _cache[sType] = serializer;
             }
 
             return serializer;
         }
 
-        private static ISerializer GetObj(SerializerProviderType sType, ILog in_logger)
+        private static ISerializer CreateSerializer(SerializerProviderType sType, ILog in_logger)
         {
             if (_typesCache == null || _typesCache.Count == 0)
                 return null;

@@ -62,19 +62,19 @@ namespace MovieMaker.Common.Base
 
         void OnTimer(object state)
         {
-            List<object> WatchedFiles = new List<object>();
+            List<object> pendingArgs = new List<object>();
             Mutex mtx = new Mutex(false, m_MutexName);
             mtx.WaitOne();
-            WatchedFiles.AddRange(m_args);
+            pendingArgs.AddRange(m_args);
             m_args.Clear();
             mtx.ReleaseMutex();
             mtx.Dispose();
-            if (WatchedFiles.Count == 0)
+            if (pendingArgs.Count == 0)
                 return;
             // Only one argument from the batch reaches the handler; HashSet order is not
             // guaranteed to follow arrival order.
-            Handler?.Invoke(this, WatchedFiles.LastOrDefault());
-            WatchedFiles.Clear();
+            Handler?.Invoke(this, pendingArgs.LastOrDefault());
+            pendingArgs.Clear();
         }
     }
 }

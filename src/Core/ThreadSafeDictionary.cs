@@ -55,14 +55,14 @@ namespace MovieMaker.Common.Core
         /// <summary>
         /// An existing key keeps its old value, and the call neither throws nor reports this.
         /// </summary>
-        public void Add(TK key, TV TValue)
+        public void Add(TK key, TV value)
         {
             _lock.EnterWriteLock();
             try
             {
                 if (!_innerData.ContainsKey(key))
                 {
-                    _innerData.Add(key, TValue);
+                    _innerData.Add(key, value);
                 }
             }
             finally

@@ -12,7 +12,7 @@ namespace MovieMaker.Common.Rule
         /// Characters Windows forbids in file names; the pattern text itself is shown in the error
         /// message.
         /// </summary>
-        private string sign = @"[\\/:*?""<>|]";
+        private string invalidChars = @"[\\/:*?""<>|]";
 
         public ValidationParams Params { get; set; }
 
@@ -27,8 +27,8 @@ namespace MovieMaker.Common.Rule
             {
                 // The length check runs only when Params carries a full export path; a non-string
                 // value throws and the check is skipped.
-                bool isErrorLengh = ((Params != null) && !string.IsNullOrEmpty(Params.Data) && !ValidationLenght((string)value, Params.Data));
-                if (isErrorLengh)
+                bool isTooLong = ((Params != null) && !string.IsNullOrEmpty(Params.Data) && !ValidateLength((string)value, Params.Data));
+                if (isTooLong)
                 {
                     return new ValidationResult(false, @"The specified path, file name, or both are too long. The fully qualified file name must be less than 260 characters, and the directory name must be less than 248 characters.");
                 }
@@ -36,16 +36,16 @@ namespace MovieMaker.Common.Rule
             catch (Exception) { }
             try
             {
-                if (Regex.IsMatch((string)value, sign))
+                if (Regex.IsMatch((string)value, invalidChars))
                 {
-                    return new ValidationResult(false, "The file name cannot contain the following characters:" + sign);
+                    return new ValidationResult(false, "The file name cannot contain the following characters:" + invalidChars);
                 }
             }
             catch (Exception) { }
             return ValidationResult.ValidResult;
         }
 
-        private bool ValidationLenght(string exportName,string exportFull)
+        private bool ValidateLength(string exportName,string exportFull)
         {
             string defPath = Path.Combine(System.Environment.GetFolderPath(Environment.SpecialFolder.Personal), "SolreVio MovieMaker", "output");
             try

@@ -31,11 +31,10 @@ namespace MovieMaker.Common.Utls
 
         public static ImageSource GetImageSource(string imgPath)
         {
-            string filePath = imgPath;
             byte[] buffer = null;
-            if (!string.IsNullOrEmpty(filePath) && System.IO.File.Exists(filePath))
+            if (!string.IsNullOrEmpty(imgPath) && System.IO.File.Exists(imgPath))
             {
-                buffer = GetImageBytes(filePath);
+                buffer = GetImageBytes(imgPath);
             }
 
             BitmapSource bmpSource = null;
@@ -54,11 +53,10 @@ namespace MovieMaker.Common.Utls
 
         public static ImageSource GetImageSource(string imgPath, int width, int height)
         {
-            string filePath = imgPath;
             byte[] buffer = null;
-            if (!string.IsNullOrEmpty(filePath) && System.IO.File.Exists(filePath))
+            if (!string.IsNullOrEmpty(imgPath) && System.IO.File.Exists(imgPath))
             {
-                buffer = GetImageBytes(filePath);
+                buffer = GetImageBytes(imgPath);
             }
 
             BitmapSource bmpSource = null;
@@ -201,35 +199,35 @@ namespace MovieMaker.Common.Utls
 
         private static BitmapSource GetBitmapImage(byte[] imgBuffer, int? width = null, int? height = null)
         {
-            BitmapImage mImg = new BitmapImage();
+            BitmapImage bitmapImage = new BitmapImage();
             try
             {
-                mImg.BeginInit();
+                bitmapImage.BeginInit();
                 if (imgBuffer != null && imgBuffer.Length > 0)
                 {
                     using (var mem = new MemoryStream(imgBuffer))
                     {
-                        mImg.CacheOption = BitmapCacheOption.OnLoad;
-                        mImg.StreamSource = mem;
+                        bitmapImage.CacheOption = BitmapCacheOption.OnLoad;
+                        bitmapImage.StreamSource = mem;
                         if (width != null)
                         {
-                            mImg.DecodePixelWidth = width.Value;
+                            bitmapImage.DecodePixelWidth = width.Value;
                         }
                         if (height != null)
                         {
-                            mImg.DecodePixelHeight = height.Value;
+                            bitmapImage.DecodePixelHeight = height.Value;
                         }
-                        mImg.EndInit();
-                        mImg.Freeze();
+                        bitmapImage.EndInit();
+                        bitmapImage.Freeze();
                     }
                 }
             }
             catch (Exception ex)
             {
-                mImg.EndInit();
+                bitmapImage.EndInit();
                 throw ex;
             }
-            return mImg;
+            return bitmapImage;
         }
 
         static BitmapSource GetBitmapSource(byte[] buffer, int? width = null, int? height = null)
@@ -289,9 +287,9 @@ namespace MovieMaker.Common.Utls
             int frames = 0;
             if (File.Exists(gifPath))
             {
-                using (var steam = new FileStream(gifPath, FileMode.Open, FileAccess.Read))
+                using (var stream = new FileStream(gifPath, FileMode.Open, FileAccess.Read))
                 {
-                    var decoder = new GifBitmapDecoder(steam, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default);
+                    var decoder = new GifBitmapDecoder(stream, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default);
                     frames = decoder.Frames.Count;
                 }
             }
@@ -307,14 +305,14 @@ namespace MovieMaker.Common.Utls
         {
             if (File.Exists(gifPath))
             {
-                using (var steam = new FileStream(gifPath, FileMode.Open, FileAccess.Read))
+                using (var stream = new FileStream(gifPath, FileMode.Open, FileAccess.Read))
                 {
-                    var decoder = new GifBitmapDecoder(steam, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default);
+                    var decoder = new GifBitmapDecoder(stream, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default);
                     var encoder = new JpegBitmapEncoder();
                     encoder.Frames.Add(decoder.Frames[0]);
-                    using (var so = new FileStream(jpgPath, FileMode.Create))
+                    using (var jpgStream = new FileStream(jpgPath, FileMode.Create))
                     {
-                        encoder.Save(so);
+                        encoder.Save(jpgStream);
                     }
                 }
             }

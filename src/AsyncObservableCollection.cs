@@ -30,22 +30,22 @@ namespace MovieMaker.Common
             NotifyCollectionChangedEventHandler notifyChanged = CollectionChanged;
             if (notifyChanged != null)
             {
-                foreach (NotifyCollectionChangedEventHandler ncceh in notifyChanged.GetInvocationList())
+                foreach (NotifyCollectionChangedEventHandler handler in notifyChanged.GetInvocationList())
                 {
-                    DispatcherObject dispObj = ncceh.Target as DispatcherObject;
-                    if (dispObj != null)
+                    DispatcherObject dispatcherObject = handler.Target as DispatcherObject;
+                    if (dispatcherObject != null)
                     {
-                        Dispatcher dispatcher = dispObj.Dispatcher;
+                        Dispatcher dispatcher = dispatcherObject.Dispatcher;
                         if (dispatcher != null && !dispatcher.CheckAccess())
                         {
                             dispatcher.BeginInvoke(
-                                (Action)(() => ncceh.Invoke(this,
+                                (Action)(() => handler.Invoke(this,
                                     new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset))),
                                 DispatcherPriority.DataBind);
                             continue;
                         }
                     }
-                    ncceh(this, e);
+                    handler(this, e);
                 }
             }
         }

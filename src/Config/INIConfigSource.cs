@@ -39,20 +39,20 @@ namespace MovieMaker.Common.Config
             using (StreamReader sReader = new StreamReader(stream))
             {
                 INISection section = new INISection();
-                string tempStr;
+                string line;
 
-                while ((tempStr = sReader.ReadLine()) != null)
+                while ((line = sReader.ReadLine()) != null)
                 {
                     // A header must occupy the whole line; a line with surrounding spaces is not
                     // treated as a header.
-                    if (tempStr.StartsWith("[") && tempStr.EndsWith("]"))
+                    if (line.StartsWith("[") && line.EndsWith("]"))
                     {
                         section = new INISection();//清除
-                        section.Name = tempStr.TrimStart('[').TrimEnd(']');
+                        section.Name = line.TrimStart('[').TrimEnd(']');
 
                         sectionList.Add(section);
                     }
-                    else if (tempStr.Contains("="))
+                    else if (line.Contains("="))
                     {
                         // Keys that appear before any header are put in a section named with an
                         // empty string.
@@ -63,7 +63,7 @@ namespace MovieMaker.Common.Config
                         }
 
                         // The text after the first '=' becomes the value, so in "a=b=c" the value is "b=c".
-                        string[] nameValue = tempStr.Split(new[] { '=' }, 2);
+                        string[] nameValue = line.Split(new[] { '=' }, 2);
                         if (nameValue != null && nameValue.Length > 1)
                         {
                             INIKeyValue kv = new INIKeyValue();

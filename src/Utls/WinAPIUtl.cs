@@ -29,16 +29,16 @@ namespace MovieMaker.Common.Utls
                 return hwndParent;
             }
 
-            int t = 0;
+            int childIndex = 0;
             IntPtr hWndChildAfter = IntPtr.Zero;
             do
             {
                 hWndChildAfter = WinAPIUtl.FindWindowEx(hwndParent, hWndChildAfter, null, null);
                 if (hWndChildAfter != IntPtr.Zero)
                 {
-                    t += 1;
+                    childIndex += 1;
                 }
-            } while (t < index && hWndChildAfter != IntPtr.Zero);
+            } while (childIndex < index && hWndChildAfter != IntPtr.Zero);
             return hWndChildAfter;
         }
     }
